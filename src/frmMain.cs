@@ -158,6 +158,18 @@ namespace CompareFolders
                     return;
                 }
 
+                // A new run starts from empty lists and totals, so its summary counts only its own files.
+                this.lvw.Items.Clear();
+                this.lvwErrors.Items.Clear();
+                this.msCurrent = "";
+                this.miFileCount = 0;
+                this.miSameCount = 0;
+                this.miCountOfBytesDifferent = 0;
+                this.miCountOfFileComparisonsWithErrors = 0;
+                this.miData1 = 0;
+                this.miData2 = 0;
+                this.miErrorCount = 0;
+
                 // Disable controls
                 this.txtFolder1.ReadOnly = true;
                 this.cmdBrowse1.Enabled = false;
@@ -726,6 +738,21 @@ namespace CompareFolders
             this.txtStatus.Text = "Finished.";
 
             this.cmdCancel.Enabled = false;
+
+            // Enable controls again, so another comparison can be started
+            this.txtFolder1.ReadOnly = false;
+            this.cmdBrowse1.Enabled = true;
+            this.txtFolder2.ReadOnly = false;
+            this.cmdBrowse2.Enabled = true;
+            this.chkCompareSizes.Enabled = true;
+            this.chkCompareDates.Enabled = true;
+            this.chkCompareFileContents.Enabled = true;
+            this.chkSubdirectories.Enabled = true;
+            this.txtResultsFile.ReadOnly = false;
+            this.chkDoNotLogSameFiles.Enabled = true;
+            this.chkUseMemcmp.Enabled = true;
+            this.cmdResultsFile.Enabled = true;
+            this.cmdCompare.Enabled = true;
 
             // An exception thrown in DoWork arrives here as e.Error. In that case the summary is
             // not shown.
