@@ -378,7 +378,20 @@ namespace CompareFolders
 				WriteResultsHeaders(oResultsWriter);
 
 				if (moSettings.CompareFileContents)
-					CompareFull(oResultsWriter);
+				{
+					try
+					{
+						CompareFull(oResultsWriter);
+					}
+					catch
+					{
+						// An error inside the comparison loop skips CompareFull's own call, so the
+						// reader threads are stopped here before the error is passed on.
+						if (moThread2 != null)
+							TerminateReaders();
+						throw;
+					}
+				}
 				else
 					CompareSimple(oResultsWriter);
 			}
@@ -648,6 +661,8 @@ namespace CompareFolders
 							while (!bFinishedContents1 && !bAborted && !ShouldAbort(true))
 							{
 								oData1 = ReadChunkFromQueue(oFPath, moSync1, ref bFinishedContents1, ref bAborted);
+								if (bAborted)
+									break;
 								lCountOfReadBytes1 += oData1.Buffer == null ? 0 : (long)oData1.Buffer.DataLength;
 								if (oData1.Buffer != null)
 									ReleaseBuffer1(oData1.Buffer);
@@ -659,6 +674,8 @@ namespace CompareFolders
 							while (!bFinishedContents2 && !bAborted && !ShouldAbort(true))
 							{
 								oData2 = ReadChunkFromQueue(oFPath, moSync2, ref bFinishedContents2, ref bAborted);
+								if (bAborted)
+									break;
 								lCountOfReadBytes2 += oData2.Buffer == null ? 0 : (long)oData2.Buffer.DataLength;
 								if (oData2.Buffer != null)
 									ReleaseBuffer2(oData2.Buffer);
