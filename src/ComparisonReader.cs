@@ -158,6 +158,10 @@ namespace CompareFolders
                                                 }
                                             }
                                             bMore = bMore && bContinue;
+                                            // A chunk left unqueued by a cancel still holds its
+                                            // buffer, which goes back to the pool.
+                                            if (oDataChunk != null && oBuffer != null)
+                                                this.ReleaseBuffer(oBuffer);
                                             // Clearing the reference keeps a queued buffer from
                                             // being released by the catch block below.
                                             oBuffer = null;
