@@ -526,10 +526,10 @@ namespace CompareFolders
 			moSync2 = new ComparisonReaderSyncChannel();
 			moBufferManager1 = new ComparisonMemoryManager(255);
 			moBufferManager2 = new ComparisonMemoryManager(255);
-			var moReader1 = new ComparisonReader(moSync1, moBufferManager1, moRootDir1);
-			var moReader2 = new ComparisonReader(moSync2, moBufferManager2, moRootDir2);
-			moThread1 = new Thread(moReader1.Read);
-			moThread2 = new Thread(moReader2.Read);
+			var oReader1 = new ComparisonReader(moSync1, moBufferManager1, moRootDir1);
+			var oReader2 = new ComparisonReader(moSync2, moBufferManager2, moRootDir2);
+			moThread1 = new Thread(oReader1.Read);
+			moThread2 = new Thread(oReader2.Read);
 			moThread1.Start();
 			moThread2.Start();
 
@@ -596,10 +596,9 @@ namespace CompareFolders
 						sExType2 = "FI";
 					}
 
-					long lTotalBytes1 = 0;
-					long lTotalBytes2 = 0;
+					long lCountOfEqualBytes = 0;
 
-					bool bEOF = true;
+					bool bMoreData = true;
 					bool bFinishedContents1 = false;
 					bool bFinishedContents2 = false;
 					bool bExceptionFoundOnDataRead = false;
@@ -610,7 +609,7 @@ namespace CompareFolders
 					long lPositionOfFirstDifference = -1;
 
 
-					while (bEOF)
+					while (bMoreData)
 					{
 						ComparisonDataChunk oData1 = null;
 						if (!bFinishedContents1)
@@ -683,29 +682,29 @@ namespace CompareFolders
 								ReportProgress(iReader1Delta: lCountOfReadBytes1, iReader2Delta: lCountOfReadBytes2);
 							}
 
-							bEOF = false;
+							bMoreData = false;
 						}
 						else if (oData1 != null && oData2 != null && oData1.Buffer != null && oData2.Buffer != null)
 						{
 							// Only the overlapping part of the two chunks is compared byte by
 							// byte. For example, chunks of 4096 and 1000 bytes compare 1000 bytes,
 							// and the 3096 extra bytes are counted as different below.
-							var nCountOfBytesTocCheck = Math.Min(oData1.Buffer.DataLength, oData2.Buffer.DataLength);
+							var nCountOfBytesToCheck = Math.Min(oData1.Buffer.DataLength, oData2.Buffer.DataLength);
 
 							// memcmp is only a fast path. When it reports equality the whole
 							// overlap counts as equal. Any mismatch falls through to the byte
 							// loop, which finds the count and the first differing position.
-							if (moSettings.UseMemCmp && memcmp(oData1.Buffer.Data, oData2.Buffer.Data, (UIntPtr)((uint)nCountOfBytesTocCheck)) == 0)
+							if (moSettings.UseMemCmp && memcmp(oData1.Buffer.Data, oData2.Buffer.Data, (UIntPtr)((uint)nCountOfBytesToCheck)) == 0)
 							{
-								lTotalBytes1 += nCountOfBytesTocCheck;
-								lCountOfReadBytesThisFile += nCountOfBytesTocCheck;
+								lCountOfEqualBytes += nCountOfBytesToCheck;
+								lCountOfReadBytesThisFile += nCountOfBytesToCheck;
 							}
 							else
 							{
-								for (int i = 0; i < nCountOfBytesTocCheck; i++)
+								for (int i = 0; i < nCountOfBytesToCheck; i++)
 								{
 									if (oData1.Buffer.Data[i] == oData2.Buffer.Data[i])
-										lTotalBytes1++;
+										lCountOfEqualBytes++;
 									else
 									{
 										lCountOfDifferentBytes++;
@@ -713,22 +712,22 @@ namespace CompareFolders
 											lPositionOfFirstDifference = lCountOfReadBytesThisFile + i;
 									}
 								}
-								lCountOfReadBytesThisFile += nCountOfBytesTocCheck;
+								lCountOfReadBytesThisFile += nCountOfBytesToCheck;
 							}
 
 							// we don't support different sized reads here
 							// oData2 may not have the correct size - it doesn't matter, as this is read-only buffer
-							if (nCountOfBytesTocCheck < oData1.Buffer.DataLength)
+							if (nCountOfBytesToCheck < oData1.Buffer.DataLength)
 							{
 								if (lPositionOfFirstDifference == -1)
 									lPositionOfFirstDifference = lCountOfReadBytesThisFile;
-								lCountOfDifferentBytes += oData1.Buffer.DataLength - nCountOfBytesTocCheck;
+								lCountOfDifferentBytes += oData1.Buffer.DataLength - nCountOfBytesToCheck;
 							}
-							if (nCountOfBytesTocCheck < oData2.Buffer.DataLength)
+							if (nCountOfBytesToCheck < oData2.Buffer.DataLength)
 							{
 								if (lPositionOfFirstDifference == -1)
 									lPositionOfFirstDifference = lCountOfReadBytesThisFile;
-								lCountOfDifferentBytes += oData2.Buffer.DataLength - nCountOfBytesTocCheck;
+								lCountOfDifferentBytes += oData2.Buffer.DataLength - nCountOfBytesToCheck;
 							}
 
 							// Buffers go back to their own manager under a lock, because the
@@ -765,7 +764,7 @@ namespace CompareFolders
 
 						// The loop keeps going while either side still has chunks. A side that has
 						// finished is not read again, so its chunk stays null.
-						bEOF &= !bFinishedContents1 || !bFinishedContents2;
+						bMoreData &= !bFinishedContents1 || !bFinishedContents2;
 
 						// update progress display with amount of bytes read from each reader to do the comparison
 						ReportProgress(iReader1Delta: lCountOfReadBytes1, iReader2Delta: lCountOfReadBytes2);
@@ -804,9 +803,9 @@ namespace CompareFolders
 						// The percentage covers compared bytes only. For example, 900 equal and
 						// 100 different gives 900 / 1000 * 100 = 90. It stays null after a read
 						// error or when no bytes were compared, as with two empty files.
-						var nTotalBytes = lTotalBytes1 + lCountOfDifferentBytes;
+						var nTotalBytes = lCountOfEqualBytes + lCountOfDifferentBytes;
 						if (nTotalBytes > 0)
-							nEqualPercentage = (Decimal)(((double)lTotalBytes1 / (double)nTotalBytes) * 100.0);
+							nEqualPercentage = (Decimal)(((double)lCountOfEqualBytes / (double)nTotalBytes) * 100.0);
 					}
 
 					String sResult;
