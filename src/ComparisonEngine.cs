@@ -158,22 +158,13 @@ namespace CompareFolders
 		string FormatSize(long iSize)
 		{
 			if (iSize > 1099511627776L)
-			{
-				var size = Math.Round(((double)(iSize) / 1099511627776.0), 1);
-				return size.ToString() + " TB";
-			}
+				return Math.Round(iSize / 1099511627776.0, 1).ToString() + " TB";
 			else if (iSize > 1073741824L)
-			{
-				var size = Math.Round(((double)(iSize) / 1073741824.0), 1);
-				return size.ToString() + " GB";
-			}
+				return Math.Round(iSize / 1073741824.0, 1).ToString() + " GB";
 			else if (iSize > 1048576L)
-			{
-				var size = Math.Round(((double)(iSize) / 1048576.0), 1);
-				return size.ToString() + " MB";
-			}
+				return Math.Round(iSize / 1048576.0, 1).ToString() + " MB";
 			else if (iSize > 1024L)
-				return Math.Round(((double)(iSize) / 1024.0), 1).ToString() + " kB";
+				return Math.Round(iSize / 1024.0, 1).ToString() + " kB";
 			else
 				return iSize.ToString() + " bytes";
 		}
@@ -192,20 +183,11 @@ namespace CompareFolders
 				tsDifference = dt2.Subtract(dt1);
 
 			if (tsDifference.TotalDays > 1)
-			{
-				var size = Math.Round(tsDifference.TotalDays, 0);
-				return size.ToString() + " days";
-			}
+				return Math.Round(tsDifference.TotalDays, 0).ToString() + " days";
 			else if (tsDifference.TotalHours > 1)
-			{
-				var size = Math.Round(tsDifference.TotalHours, 0);
-				return size.ToString() + " hrs";
-			}
+				return Math.Round(tsDifference.TotalHours, 0).ToString() + " hrs";
 			else if (tsDifference.TotalMinutes > 1)
-			{
-				var size = Math.Round(tsDifference.TotalMinutes, 0);
-				return size.ToString() + " mins";
-			}
+				return Math.Round(tsDifference.TotalMinutes, 0).ToString() + " mins";
 			else
 				return Math.Round(tsDifference.TotalSeconds, 1).ToString() + " secs";
 		}
@@ -626,7 +608,7 @@ namespace CompareFolders
 								ex1 = oData1.Exception;
 							}
 
-							lCountOfReadBytes1 += oData1.Buffer == null ? 0 : (long)oData1.Buffer.DataLength;
+							lCountOfReadBytes1 += oData1.Buffer == null ? 0 : oData1.Buffer.DataLength;
 						}
 
 						ComparisonDataChunk oData2 = null;
@@ -642,7 +624,7 @@ namespace CompareFolders
 								ex2 = oData2.Exception;
 							}
 
-							lCountOfReadBytes2 += oData2.Buffer == null ? 0 : (long)oData2.Buffer.DataLength;
+							lCountOfReadBytes2 += oData2.Buffer == null ? 0 : oData2.Buffer.DataLength;
 						}
 
 						// After a read error, both readers must still drain the rest of this
@@ -662,7 +644,7 @@ namespace CompareFolders
 								oData1 = ReadChunkFromQueue(oFPath, moSync1, ref bFinishedContents1, ref bAborted);
 								if (bAborted)
 									break;
-								lCountOfReadBytes1 += oData1.Buffer == null ? 0 : (long)oData1.Buffer.DataLength;
+								lCountOfReadBytes1 += oData1.Buffer == null ? 0 : oData1.Buffer.DataLength;
 								if (oData1.Buffer != null)
 									ReleaseBuffer1(oData1.Buffer);
 
@@ -675,7 +657,7 @@ namespace CompareFolders
 								oData2 = ReadChunkFromQueue(oFPath, moSync2, ref bFinishedContents2, ref bAborted);
 								if (bAborted)
 									break;
-								lCountOfReadBytes2 += oData2.Buffer == null ? 0 : (long)oData2.Buffer.DataLength;
+								lCountOfReadBytes2 += oData2.Buffer == null ? 0 : oData2.Buffer.DataLength;
 								if (oData2.Buffer != null)
 									ReleaseBuffer2(oData2.Buffer);
 
@@ -805,7 +787,7 @@ namespace CompareFolders
 						// error or when no bytes were compared, as with two empty files.
 						var nTotalBytes = lCountOfEqualBytes + lCountOfDifferentBytes;
 						if (nTotalBytes > 0)
-							nEqualPercentage = (Decimal)(((double)lCountOfEqualBytes / (double)nTotalBytes) * 100.0);
+							nEqualPercentage = (Decimal)((double)lCountOfEqualBytes / nTotalBytes * 100.0);
 					}
 
 					String sResult;
