@@ -57,8 +57,7 @@ namespace CompareFolders
         public ComparisonDataChunk Peek()
         {
             if (this.moChunks.Count == 0) return null;
-            ComparisonDataChunk oChunk = this.moChunks.Peek();
-            return oChunk;
+            return this.moChunks.Peek();
         }
     }
 }

@@ -43,12 +43,10 @@ namespace CompareFolders
 
         ComparisonMemoryBuffer GetBuffer(string sPath)
         {
-            ComparisonMemoryBuffer oBuffer = null;
             lock (moBufferManager)
             {
-                oBuffer = moBufferManager.RequestBuffer(sPath);
+                return moBufferManager.RequestBuffer(sPath);
             }
-            return oBuffer;
         }
 
         void ReleaseBuffer(ComparisonMemoryBuffer oBuffer)
