@@ -13,29 +13,29 @@ namespace CompareFolders
         /// </summary>
         public static List<string> GetPathParts(string sPath)
         {
-            string sArchivePath = sPath;
-            if (sArchivePath.EndsWith(Path.DirectorySeparatorChar.ToString())) sArchivePath = sArchivePath.Substring(0, sArchivePath.Length - 1);
-            if (sArchivePath.EndsWith(Path.AltDirectorySeparatorChar.ToString())) sArchivePath = sArchivePath.Substring(0, sArchivePath.Length - 1);
+            string sTrimmedPath = sPath;
+            if (sTrimmedPath.EndsWith(Path.DirectorySeparatorChar.ToString())) sTrimmedPath = sTrimmedPath.Substring(0, sTrimmedPath.Length - 1);
+            if (sTrimmedPath.EndsWith(Path.AltDirectorySeparatorChar.ToString())) sTrimmedPath = sTrimmedPath.Substring(0, sTrimmedPath.Length - 1);
             List<string> oParts = new List<string>();
-            string sPath2 = sArchivePath;
-            string sFolderName = null;
+            string sCurrentPath = sTrimmedPath;
+            string sLastPath = null;
             // Walks upward until GetDirectoryName returns null, which happens once the root has
             // been passed.
-            while (sPath2 != null)
+            while (sCurrentPath != null)
             {
-                string sNewFolderName = Path.GetFileName(sPath2);
-                sPath2 = Path.GetDirectoryName(sPath2);
-                if (sPath2 == null)
+                string sNewFolderName = Path.GetFileName(sCurrentPath);
+                sCurrentPath = Path.GetDirectoryName(sCurrentPath);
+                if (sCurrentPath == null)
                 {
                     // At the root GetFileName gives an empty name, so the previous parent string
                     // is stored instead.
-                    oParts.Add(sFolderName);
+                    oParts.Add(sLastPath);
                 }
                 else
                 {
                     oParts.Add(sNewFolderName);
                 }
-                sFolderName = sPath2;
+                sLastPath = sCurrentPath;
             }
             oParts.Reverse();
 
