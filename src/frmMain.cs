@@ -281,24 +281,15 @@ namespace CompareFolders
             // own divisor in the same way.
             if (iSize > ((Int64)1) << 40)
             {
-                double d;
-
-                d = Math.Round(iSize / 1099511627776d, 1);
-                return d.ToString() + " TB";
+                return Math.Round(iSize / 1099511627776d, 1).ToString() + " TB";
             }
             if (iSize > ((Int64)1) << 30)
             {
-                double d;
-
-                d = Math.Round(iSize / 1073741824d, 1);
-                return d.ToString() + " GB";
+                return Math.Round(iSize / 1073741824d, 1).ToString() + " GB";
             }
             if (iSize > ((Int64)1) << 20)
             {
-                double d;
-
-                d = Math.Round(iSize / 1048576d, 1);
-                return d.ToString() + " MB";
+                return Math.Round(iSize / 1048576d, 1).ToString() + " MB";
             }
             if (iSize > ((Int64)1) << 10)
             {
@@ -314,31 +305,20 @@ namespace CompareFolders
         /// </summary>
         private string FormatDateDiff(DateTime dt1, DateTime dt2)
         {
-            TimeSpan oSpan;
-
             // Subtracting the smaller time from the larger keeps the span non-negative, which the
             // "> 1" tests below rely on.
-            oSpan = (dt1 > dt2) ? dt1.Subtract(dt2) : dt2.Subtract(dt1);
+            TimeSpan oSpan = (dt1 > dt2) ? dt1.Subtract(dt2) : dt2.Subtract(dt1);
             if (oSpan.TotalDays > 1)
             {
-                double d;
-
-                d = Math.Round(oSpan.TotalDays, 0);
-                return d.ToString() + " days";
+                return Math.Round(oSpan.TotalDays, 0).ToString() + " days";
             }
             if (oSpan.TotalHours > 1)
             {
-                double d;
-
-                d = Math.Round(oSpan.TotalHours, 0);
-                return d.ToString() + " hrs";
+                return Math.Round(oSpan.TotalHours, 0).ToString() + " hrs";
             }
             if (oSpan.TotalMinutes > 1)
             {
-                double d;
-
-                d = Math.Round(oSpan.TotalMinutes, 0);
-                return d.ToString() + " mins";
+                return Math.Round(oSpan.TotalMinutes, 0).ToString() + " mins";
             }
             // Gaps of a minute or less keep one decimal place, e.g. 2.25 s shows as "2.2 secs".
             return Math.Round(oSpan.TotalSeconds, 1).ToString() + " secs";
@@ -351,14 +331,9 @@ namespace CompareFolders
         /// </summary>
         private void oWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            bool bBeginUpdate;
-            bool bBeginUpdate2;
-
-            bBeginUpdate = false;
-            bBeginUpdate2 = false;
-            ComparisonProgress oProgress;
-
-            oProgress = (ComparisonProgress)e.UserState;
+            bool bBeginUpdate = false;
+            bool bBeginUpdate2 = false;
+            ComparisonProgress oProgress = (ComparisonProgress)e.UserState;
             // Shows megabytes and file counts for each reader. Megabytes are rounded to whole
             // numbers and padded to 3 digits, counts to 5. Larger values widen the text rather
             // than being cut off. For example, 5242880 bytes and 42 files give "005 00042".
@@ -398,10 +373,9 @@ namespace CompareFolders
                 {
                     this.miErrorCount++;
 
-                    System.Windows.Forms.ListViewItem oErrLvi;
                     // The error row shows the full path under the folder the failing side was read
                     // from. It uses the text box, which is read-only while a comparison runs.
-                    oErrLvi = new System.Windows.Forms.ListViewItem(oResult.File.GetFullPath(this.txtFolder1.Text));
+                    System.Windows.Forms.ListViewItem oErrLvi = new System.Windows.Forms.ListViewItem(oResult.File.GetFullPath(this.txtFolder1.Text));
                     oErrLvi.SubItems.Add(oResult.Exception1.GetType().FullName);
                     oErrLvi.SubItems.Add(oResult.Exception1.Message);
                     this.lvwErrors.Items.Add(oErrLvi);
@@ -410,8 +384,7 @@ namespace CompareFolders
                 {
                     this.miErrorCount++;
 
-                    System.Windows.Forms.ListViewItem oErrLvi;
-                    oErrLvi = new System.Windows.Forms.ListViewItem(oResult.File.GetFullPath(this.txtFolder2.Text));
+                    System.Windows.Forms.ListViewItem oErrLvi = new System.Windows.Forms.ListViewItem(oResult.File.GetFullPath(this.txtFolder2.Text));
                     oErrLvi.SubItems.Add(oResult.Exception2.GetType().FullName);
                     oErrLvi.SubItems.Add(oResult.Exception2.Message);
                     this.lvwErrors.Items.Add(oErrLvi);
@@ -423,8 +396,7 @@ namespace CompareFolders
             this.miErrorCount += oProgress.Exceptions.Count;
             foreach (ComparisonException oException in oProgress.Exceptions)
             {
-                System.Windows.Forms.ListViewItem oErrLvi;
-                oErrLvi = new System.Windows.Forms.ListViewItem(oException.Path);
+                System.Windows.Forms.ListViewItem oErrLvi = new System.Windows.Forms.ListViewItem(oException.Path);
                 oErrLvi.SubItems.Add(oException.Exception.GetType().FullName);
                 oErrLvi.SubItems.Add(oException.Exception.Message);
                 // BeginUpdate is called only once per batch, and only if there is something to
@@ -460,13 +432,11 @@ namespace CompareFolders
             {
                 if (!oResult.Equal)
                 {
-                    System.Windows.Forms.ListViewItem oLvi;
-
                     // The sub-items must be added in the same order as the lvw columns: File, Size
                     // 1, Size 2, Last Modified 1, Last Modified 2, Content Different, Content
                     // Match, Result, Error 1, Error 2. Every branch below adds exactly one cell
                     // per column, using "-" or an empty cell, so later cells never shift left.
-                    oLvi = new System.Windows.Forms.ListViewItem(oResult.File.ToString());
+                    System.Windows.Forms.ListViewItem oLvi = new System.Windows.Forms.ListViewItem(oResult.File.ToString());
 
                     // Without this setting, the per-cell ForeColor and BackColor values below
                     // would be ignored and the item's own style would be used instead.
@@ -475,11 +445,6 @@ namespace CompareFolders
                     bool bErr;
                     System.Windows.Forms.ListViewItem.ListViewSubItem oSubItem1;
                     System.Windows.Forms.ListViewItem.ListViewSubItem oSubItem2;
-
-                    bErr = false;
-
-                    oSubItem1 = null;
-                    oSubItem2 = null;
 
                     // Size cols
                     bErr = false;
@@ -762,9 +727,7 @@ namespace CompareFolders
             }
             else
             {
-                String s;
-
-                s = "";
+                String s = "";
                 s += String.Format("{0} file(s) examined,\r\n" , this.miFileCount);
                 s += String.Format("{0} file(s) are different,\r\n", this.miFileCount - this.miSameCount);
                 // The byte total is only meaningful when contents were compared, so the line is
@@ -798,11 +761,9 @@ namespace CompareFolders
         /// </summary>
         private void oWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            ComparisonSettings oSettings;
-            ComparisonEngine oEngine;
-            oSettings = (ComparisonSettings)e.Argument;
+            ComparisonSettings oSettings = (ComparisonSettings)e.Argument;
 
-            oEngine = new ComparisonEngine(oSettings);
+            ComparisonEngine oEngine = new ComparisonEngine(oSettings);
             // The engine asks through this delegate whether to stop, so CancelAsync only takes
             // effect at the points where the engine checks it.
             oEngine.OnPendingCancelQuery += new ShouldCancelDelegate(this.ShouldCancel);
